@@ -272,7 +272,7 @@ namespace ZenreLor.SpecChecker
 
             // Running Y inside the card, starting at 1 for the top border. It is reset on every
             // call, so measuring and applying give the same heights.
-            int orSoFar = 1;
+            int rowY = 1;
             for (int i = 0; i < rows.Length; i++)
             {
                 // Rows sit one pixel inside the card on each side, which leaves room for a
@@ -281,12 +281,12 @@ namespace ZenreLor.SpecChecker
                 if (apply)
                 {
                     rows[i].IsLast = i == rows.Length - 1;
-                    rows[i].SetBounds(1, orSoFar, contentW - 2, rh);
+                    rows[i].SetBounds(1, rowY, contentW - 2, rh);
                 }
-                orSoFar += rh;
+                rowY += rh;
             }
-            if (apply) card.SetBounds(x, y + scrollY, contentW, orSoFar + 1);
-            y += orSoFar + 1 + S(14);
+            if (apply) card.SetBounds(x, y + scrollY, contentW, rowY + 1);
+            y += rowY + 1 + S(14);
 
             if (apply)
             {
